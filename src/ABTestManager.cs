@@ -2,8 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CompanySDKInterfaces;
-using CompanySDK;
+using static CompanySDKInterfaces;
+using static CompanySDK;
 
 public class ABTestManager : MonoBehaviour
 {

@@ -81,7 +81,7 @@ public class AdCtrl : AdsControllerInGame
         AdsManager.instance.interstitialAds(AdsHelper.ADMOB_INTERSTITIAL_ID, action);
     }
 
-    public void ShowBannerAd(bool bShow)
+    public void ShowBannerAd(bool bShow = true)
     {
         if (SettingCtrl.IsNoAds() || VIPMgr.IsHasVIP())
         {

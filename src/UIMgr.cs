@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System.IO;
+using LitJson;
 
 public class UIMgr : MonoBehaviour
 {

@@ -3,7 +3,7 @@
  * the banner ad while open. It starts the purchase for the toggled plan and closes itself after a
  * success or a tap on the backdrop.
  */
-using CompanySDKInterfaces;
+using static CompanySDKInterfaces;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,5 @@
-using CompanySDK;
-using CompanySDKInterfaces;
+using static CompanySDK;
+using static CompanySDKInterfaces;
 using GoogleMobileAds.Api;
 using GoogleMobileAds.Api.Mediation.AppLovin;
 using System.Collections;

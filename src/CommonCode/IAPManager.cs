@@ -1,6 +1,5 @@
 using System.Collections.Generic;
-using CompanySDK;
-using Purchasing;
+using static CompanySDK;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;
