@@ -227,7 +227,7 @@ namespace UnityEngine
         {
             if (value == null) return null;
             if (map.TryGetValue(value, out object mapped)) return mapped;
-            if (value is Events.UnityEventBase ev) return ev.Copy();
+            if (value is Events.UnityEventBase) return Activator.CreateInstance(value.GetType());
             if (value is Array array)
             {
                 Array a = (Array)array.Clone();
@@ -330,6 +330,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
 

@@ -30,22 +30,14 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public abstract class UnityEventBase
-    {
-        internal abstract UnityEventBase Copy();
-    }
+    /// <summary>Listeners added at run time are not copied with the object that holds the event.</summary>
+    public abstract class UnityEventBase { }
 
     public class UnityEvent : UnityEventBase
     {
         List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
         public void Invoke() { foreach (UnityAction call in calls.ToList()) call(); }
-        internal override UnityEventBase Copy()
-        {
-            var copy = (UnityEvent)MemberwiseClone();
-            copy.calls = calls.ToList();
-            return copy;
-        }
     }
 
     public class UnityEvent<T0> : UnityEventBase
@@ -53,12 +45,6 @@ namespace UnityEngine.Events
         List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in calls.ToList()) call(arg0); }
-        internal override UnityEventBase Copy()
-        {
-            var copy = (UnityEvent<T0>)MemberwiseClone();
-            copy.calls = calls.ToList();
-            return copy;
-        }
     }
 }
 
