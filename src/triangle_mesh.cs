@@ -14,7 +14,7 @@ public class triangle_mesh : MonoBehaviour {
     private Color co;
     private int step;
     float effectTime = 0;
-    bool bClose = false;
+    bool bClose = true;
 
     // Use this for initialization
     void Start () {
