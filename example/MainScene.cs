@@ -91,7 +91,7 @@ public static class MainScene
         GameObject settingsObj = Obj("SettingsPanel", canvas);
         SettingCtrl setting = settingsObj.AddComponent<SettingCtrl>();
         settingsObj.AddComponent<Animator>();
-        Btn("Settings", menuObj.transform, setting.OnOpen);
+        Btn("Settings", canvas, setting.OnOpen);
         Btn("CloseSettings", settingsObj.transform, setting.OnClose);
         setting.soundImage = Btn("Sound", settingsObj.transform, setting.ChangeSoundState).GetComponent<Image>();
         setting.bgmImage = Btn("Music", settingsObj.transform, setting.ChangeBgmState).GetComponent<Image>();

@@ -22,6 +22,13 @@ public abstract class World : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         Environment.SetEnvironmentVariable("ABTEST_VALUES", null);
         Engine.Output = null;
+        NewProcess();
+        host = new Host(output);
+    }
+
+    /// <summary>Empties the world and sets the scripts' statics as a new process has them.</summary>
+    static void NewProcess()
+    {
         Type[] scripts = typeof(GameController).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition && !t.Name.Contains('<')).ToArray();
         foreach (Type t in scripts) RuntimeHelpers.RunClassConstructor(t.TypeHandle);
         Engine.Reset();
@@ -32,7 +39,14 @@ public abstract class World : IDisposable
             // The runtime runs a type initializer once; calling its code again starts it anew.
             if (t.TypeInitializer != null) unsafe { ((delegate*<void>)t.TypeInitializer.MethodHandle.GetFunctionPointer())(); }
         }
-        host = new Host(output);
+    }
+
+    /// <summary>Quits, saving the prefs as the engine does, and starts the game again.</summary>
+    protected void Restart()
+    {
+        PlayerPrefs.Save();
+        NewProcess();
+        StartGame();
     }
 
     public void Dispose()
