@@ -36,6 +36,12 @@ public class UIMgr : MonoBehaviour
     private FileInfo file;
     void Start()
     {
+        // Clicks come in the image root's units and are sampled from the texture's pixels.
+        theTexture = mainImg.sprite.texture;
+        imgW = theTexture.width;
+        imgH = theTexture.height;
+        width = imgRootTransform.rect.width;
+        height = imgRootTransform.rect.height;
         CreateAllTriangle();
     }
     
