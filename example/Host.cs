@@ -35,10 +35,11 @@ public class Host
     {
         string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (w.Length == 0) return true;
-        GameObject target = w.Length > 1 && w[0] != "drag" && w[0] != "wait" && w[0] != "scroll" && w[0] != "focus" ? Find(w[1]) : null;
-        if (target == null && new[] { "tap", "point", "send" }.Contains(w[0]))
+        bool named = new[] { "tap", "point", "send" }.Contains(w[0]) || w[0] == "show" && w.Length > 1;
+        GameObject target = named && w.Length > 1 ? Find(w[1]) : null;
+        if (named && target == null)
         {
-            output.WriteLine("no active object " + w[1]);
+            output.WriteLine(w.Length > 1 ? "no active object " + w[1] : w[0] + " needs an object's name");
             return true;
         }
         try

@@ -32,8 +32,10 @@ namespace GoogleMobileAds.Api
     /// <summary>What every kind of ad shares: loading and the events around it.</summary>
     public abstract class Ad
     {
+#pragma warning disable CS0067 // every ad loads and nobody leaves the application here
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+#pragma warning restore CS0067
         protected bool loaded;
         protected string adUnitId;
 

@@ -196,7 +196,7 @@ namespace UnityEngine
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         bool serialized = t.Assembly == typeof(Engine).Assembly || f.IsPublic || f.IsDefined(typeof(SerializeField));
-                        if (f.IsNotSerialized || !serialized) continue;
+                        if (f.IsDefined(typeof(NonSerializedAttribute)) || !serialized) continue;
                         f.SetValue(pair.Value, MapValue(f.GetValue(from), map));
                     }
                 }
