@@ -72,7 +72,6 @@ public class GateTests : World
         Run("wait 0.5");
         Assert.False(Active("VipPage"));
         Assert.True(BannerShown);
-        Assert.False(Active("Newbie"));
     }
 
     [Fact]

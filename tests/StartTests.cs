@@ -105,6 +105,6 @@ public class GalleryTests : World
         StartGame();
         Run("tap Tile#21");
         Assert.Equal("Complete 3 more artworks\nto unlock", Get<Text>("MsgText").text);
-        Assert.False(Active("Newbie"));
+        Assert.Equal(0, GameController.activeImage);
     }
 }

@@ -154,8 +154,8 @@ namespace UnityEngine
                 foreach (GameObject g in go.Subtree().ToList())
                 {
                     foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList()) Remove(b, g.activeInHierarchy);
-                    g.destroyed = true;
                     objects.Remove(g);
+                    g.destroyed = true;
                 }
             }
             else if (o is Component c)
@@ -170,8 +170,8 @@ namespace UnityEngine
         {
             if (active && b.awoken) Call(b, "OnDisable");
             if (b.awoken) Call(b, "OnDestroy");
-            b.destroyed = true;
             behaviours.Remove(b);
+            b.destroyed = true;
         }
 
         /// <summary>Sends a message to every active behaviour, as the engine sends OnApplicationFocus.</summary>
