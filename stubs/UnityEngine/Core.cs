@@ -126,7 +126,7 @@ namespace UnityEngine
 
         static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
-        internal static MethodInfo Find(Type type, string name)
+        internal static MethodInfo MethodNamed(Type type, string name)
         {
             if (methods.TryGetValue((type, name), out MethodInfo m)) return m;
             for (Type t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -137,7 +137,7 @@ namespace UnityEngine
         /// <summary>Calls a message method by name if the behaviour has one; false when it has none.</summary>
         internal static bool Call(MonoBehaviour b, string name, object value = null, bool hasValue = false)
         {
-            MethodInfo m = Find(b.GetType(), name);
+            MethodInfo m = MethodNamed(b.GetType(), name);
             if (m == null) return false;
             ParameterInfo[] ps = m.GetParameters();
             object[] args = ps.Select((p, i) => i == 0 && hasValue ? value : p.HasDefaultValue ? p.DefaultValue : null).ToArray();
