@@ -10,18 +10,20 @@ public class ServiceTests : World
 {
     static int Now => (int)(Timestamp.getTimestamp() / 1000);
 
+    /// <summary>Puts the session clock's mark the given seconds back.</summary>
+    static void MarkClock(int secondsAgo) => typeof(GameController).GetField("dLastExitTime", BindingFlags.NonPublic | BindingFlags.Static)
+        .SetValue(null, System.DateTime.Now.AddSeconds(-secondsAgo).Ticks.ToString());
+
     [Fact]
     public void LosingFocusReportsTheSessionAndTheHighestLevelAndRegainingItRestartsTheClock()
     {
         PlayerPrefs.SetInt("MaxLevel", 12);
         StartGame();
-        typeof(GameController).GetField("dLastExitTime", BindingFlags.NonPublic | BindingFlags.Static)
-            .SetValue(null, System.DateTime.Now.AddSeconds(-42).Ticks.ToString());
+        MarkClock(42);
         Run("focus off");
         Assert.True(Logged("upload103Statistics(1838, poly_quit, 42, , )"));
         Assert.True(Logged("upload103Statistics(1838, poly_level, 12, , )"));
-        typeof(GameController).GetField("dLastExitTime", BindingFlags.NonPublic | BindingFlags.Static)
-            .SetValue(null, System.DateTime.Now.AddSeconds(-42).Ticks.ToString());
+        MarkClock(42);
         Run("focus on", "focus off");
         Assert.True(Logged("poly_quit, 0, , )"));
     }
@@ -29,8 +31,7 @@ public class ServiceTests : World
     [Fact]
     public void GetGameSecondMovesItsMark()
     {
-        typeof(GameController).GetField("dLastExitTime", BindingFlags.NonPublic | BindingFlags.Static)
-            .SetValue(null, System.DateTime.Now.AddSeconds(-10).Ticks.ToString());
+        MarkClock(10);
         Assert.Equal(10, GameController.GetGameSecond());
         Assert.Equal(0, GameController.GetGameSecond());
     }
