@@ -365,14 +365,14 @@ namespace UnityEngine
         /// <summary>Calls the method on every behaviour of this object that has it.</summary>
         public void SendMessage(string methodName, object value = null) => Send(methodName, value, false);
 
-        internal bool Send(string methodName, object value, bool upwards)
+        /// <summary>Calls the method here, and with upwards on every ancestor; logs when nothing had it.</summary>
+        internal void Send(string methodName, object value, bool upwards)
         {
             bool received = false;
-            foreach (MonoBehaviour b in components.OfType<MonoBehaviour>().ToList())
-                received |= Engine.Call(b, methodName, value, value != null);
-            if (upwards && transform.parent != null) received |= transform.parent.gameObject.Send(methodName, value, true);
-            else if (!received && !upwards) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            return received;
+            for (GameObject g = this; g != null; g = upwards ? g.transform.parent?.gameObject : null)
+                foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList())
+                    received |= Engine.Call(b, methodName, value, value != null);
+            if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
     }
 
@@ -386,10 +386,7 @@ namespace UnityEngine
         public Component GetComponent(string type) => gameObject.GetComponent(type);
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
-        public void SendMessageUpwards(string methodName, object value = null)
-        {
-            if (!gameObject.Send(methodName, value, true)) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
+        public void SendMessageUpwards(string methodName, object value = null) => gameObject.Send(methodName, value, true);
     }
 
     public class Behaviour : Component
