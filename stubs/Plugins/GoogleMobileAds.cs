@@ -1,14 +1,14 @@
 // Stand-in for the mobile ads SDK (GoogleMobileAds) with its AppLovin, Unity Ads and Vungle
 // mediation clients: every ad loads, its loaded event coming on a later frame; a shown
 // interstitial opens and closes; a rewarded video opens, starts and rewards before it closes; the
-// banner remembers whether it is shown.
+// banner's show and hide do nothing.
 using System;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
     public class AdFailedToLoadEventArgs : EventArgs { public string Message; }
-    public class Reward : EventArgs { public string Type = "reward"; public double Amount = 1; }
+    public class Reward : EventArgs { }
     public enum AdPosition { Top, Bottom }
 
     public class AdSize
@@ -67,11 +67,10 @@ namespace GoogleMobileAds.Api
 
     public class BannerView : Ad
     {
-        public bool shown;
         public BannerView(string adUnitId, AdSize size, AdPosition position) { this.adUnitId = adUnitId; }
         public void LoadAd(AdRequest request) => Load(adUnitId);
-        public void Show() { shown = true; }
-        public void Hide() { shown = false; }
+        public void Show() { }
+        public void Hide() { }
     }
 
     public class InterstitialAd : Ad

@@ -11,7 +11,6 @@ namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Class)]
     public class RequireComponent : Attribute
     {
@@ -195,7 +194,7 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        bool serialized = t.Assembly == typeof(Engine).Assembly || f.IsPublic || f.IsDefined(typeof(SerializeField));
+                        bool serialized = t.Assembly == typeof(Engine).Assembly || f.IsPublic;
                         if (f.IsDefined(typeof(NonSerializedAttribute)) || !serialized) continue;
                         f.SetValue(pair.Value, MapValue(f.GetValue(from), map));
                     }
@@ -267,7 +266,6 @@ namespace UnityEngine
         /// <summary>There is one scene; nothing is unloaded.</summary>
         public static void DontDestroyOnLoad(Object target) { }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, position, rotation);
-        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, Vector3.zero, Quaternion.identity);
 
         public static T FindObjectOfType<T>() where T : Object =>
             Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<T>().FirstOrDefault();
@@ -383,9 +381,7 @@ namespace UnityEngine
         internal override bool IsDead => destroyed || gameObject is null || gameObject.destroyed;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(string type) => gameObject.GetComponent(type);
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
         public void SendMessageUpwards(string methodName, object value = null) => gameObject.Send(methodName, value, true);
     }
 

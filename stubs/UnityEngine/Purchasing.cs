@@ -1,8 +1,7 @@
 // Stand-in for the engine's in-app purchase module (UnityEngine.Purchasing) and the store behind
 // it: the store initialises on the next frame, never takes a payment (every purchase fails) and
-// finds nothing to restore. A test may hand the listener a store controller of its own.
+// finds nothing to restore.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
@@ -14,8 +13,7 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id;
-        public ProductType type;
-        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        public ProductDefinition(string id, ProductType type) { this.id = id; }
     }
 
     public class Product
@@ -53,28 +51,26 @@ namespace UnityEngine.Purchasing
 
     public class ConfigurationBuilder
     {
-        internal Dictionary<string, ProductType> products = new Dictionary<string, ProductType>();
         public static ConfigurationBuilder Instance(IPurchasingModule module) => new ConfigurationBuilder();
-        public ConfigurationBuilder AddProduct(string id, ProductType type) { products[id] = type; return this; }
+        public ConfigurationBuilder AddProduct(string id, ProductType type) => this;
     }
 
     public static class UnityPurchasing
     {
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            var store = new Store { listener = listener, products = builder.products };
+            var store = new Store { listener = listener };
             Engine.Post(() => listener.OnInitialized(store, store));
         }
 
         class Store : IStoreController, IExtensionProvider, IAppleExtensions
         {
             internal IStoreListener listener;
-            internal Dictionary<string, ProductType> products;
 
             public void InitiatePurchase(string productId)
             {
                 Debug.Log("[Store] purchase " + productId + ": not paid");
-                var product = new Product(new ProductDefinition(productId, products.GetValueOrDefault(productId)));
+                var product = new Product(new ProductDefinition(productId, default));
                 Engine.Post(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
             }
 

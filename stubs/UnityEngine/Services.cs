@@ -103,7 +103,7 @@ namespace UnityEngine
         public TextAsset(string text) { this.text = text; }
     }
 
-    /// <summary>Loads Resources/PATH.json as a TextAsset and Resources/PATH.png as a Texture2D or Sprite.</summary>
+    /// <summary>Loads Resources/PATH.json as a TextAsset and Resources/PATH.png as a Sprite.</summary>
     public static class Resources
     {
         internal static Dictionary<string, Object> cache = new Dictionary<string, Object>();
@@ -118,11 +118,11 @@ namespace UnityEngine
             Object asset = null;
             if (type == typeof(TextAsset) && File.Exists(file + ".json"))
                 asset = new TextAsset(File.ReadAllText(file + ".json"));
-            else if ((type == typeof(Sprite) || type == typeof(Texture2D)) && File.Exists(file + ".png"))
+            else if (type == typeof(Sprite) && File.Exists(file + ".png"))
             {
                 Texture2D texture = Texture2D.FromPng(File.ReadAllBytes(file + ".png"));
                 texture.name = Path.GetFileName(path);
-                asset = type == typeof(Sprite) ? new Sprite(texture) : texture;
+                asset = new Sprite(texture);
             }
             if (asset != null) cache[key] = asset;
             return asset;
@@ -206,9 +206,8 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1;
         public bool loop;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void PlayDelayed(float delay) { isPlaying = true; }
+        public void Play() { }
+        public void PlayDelayed(float delay) { }
     }
 
     /// <summary>Remembers the state played.</summary>
