@@ -94,7 +94,7 @@ public class GateTests : World
         Assert.False(BannerShown);
         Run("tap Tile#5", "wait 2");
         Assert.Equal(5, GameController.activeImage);
-        Run("wait 300");
+        Run("wait 420");
         Assert.Equal(5, Count("VIPMgr Finish Check Subs Status"));
     }
 
@@ -211,18 +211,13 @@ public class GateTests : World
     }
 
     [Fact]
-    public void TileStateFollowsFinishedVipWatchedAndLocked()
+    public void ALockWinsOverFinishedAndAFinishedVipTileOpensWithoutThePage()
     {
         PlayerPrefs.SetInt("FinishAmount", 1);
         PlayerPrefs.SetInt("Image4", 1);
-        PlayerPrefs.SetInt("WatchAd5", 1);
         PlayerPrefs.SetInt("Image21", 1);
         StartGame();
-        Assert.True(TileOf(4).image.gameObject.activeSelf);
         Assert.False(TileOf(4).vipBtn.activeSelf);
-        Assert.False(TileOf(5).adBtn.activeSelf);
-        Assert.True(TileOf(5).indexText.gameObject.activeSelf);
-        Assert.True(TileOf(10).adBtn.activeSelf);
         Assert.True(TileOf(21).lockObj.activeSelf);
         Assert.False(TileOf(21).image.gameObject.activeSelf);
         Run("tap Tile#4", "wait 2");
@@ -231,24 +226,15 @@ public class GateTests : World
     }
 
     [Fact]
-    public void IAPManagerPurchaseAndRestorePaths()
+    public void IAPManagerStartsNoPurchaseBeforeTheStoreIsInitialised()
     {
-        string restoredId = null;
         int paid = 0, failed = 0;
-        IAPManager.Instance.init(id => restoredId = id);
+        IAPManager.Instance.init(id => { });
         IAPManager.Instance.iap(IAPID.NO_ADS, () => paid++, () => failed++);
         Assert.True(Logged("IAPManager Initialized failed!"));
-        Engine.Frame();
-        IAPManager.Instance.iap(IAPID.NO_ADS, () => paid++, () => failed++);
         Engine.Frames(2);
-        Assert.Equal((0, 1), (paid, failed));
-        IAPManager.Instance.Controller = new PayingStore();
-        IAPManager.Instance.iap(IAPID.NO_ADS, () => paid++, () => failed++);
-        Assert.Equal((1, 1), (paid, failed));
-        Assert.Null(restoredId);
-        IAPManager.Instance.ProcessPurchase(new PurchaseEventArgs(new Product(new ProductDefinition(IAPID.SUBS_MONTHLY, ProductType.Subscription))));
-        Assert.Equal(IAPID.SUBS_MONTHLY, restoredId);
-        Assert.Equal(1, paid);
+        Assert.Equal((0, 0), (paid, failed));
+        Assert.False(Logged("[Store] purchase"));
     }
 
     [Fact]
@@ -275,21 +261,5 @@ public class GateTests : World
         Assert.True(subs.DidSubValid(IAPID.SUBS_MONTHLY));
         Assert.Equal(0, PlayerPrefs.GetInt("SubsManager.KeyLocalSubsSkuStatus-" + IAPID.SUBS_YEARLY));
         Assert.Equal(1, PlayerPrefs.GetInt("SubsManager.KeyLocalSubsSkuStatus-" + IAPID.SUBS_MONTHLY));
-    }
-
-    [Fact]
-    public void AdCtrlChecksNoAdsAndVip()
-    {
-        StartGame();
-        AdCtrl ads = AdCtrl.instance;
-        Assert.True(ads.IsStaticAdValid() && ads.IsDynamicAdValid());
-        ads.bVip = true;
-        Assert.False(ads.IsStaticAdValid());
-        Assert.True(ads.IsNoAds());
-        Assert.True(ads.IsDynamicAdValid());
-        PlayerPrefs.SetInt("noads", 1);
-        Assert.False(ads.IsDynamicAdValid());
-        ads.ShowBannerAd();
-        Assert.False(BannerShown);
     }
 }

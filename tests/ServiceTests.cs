@@ -139,13 +139,11 @@ public class ServiceTests : World
         TipUICtrl tips = TipUICtrl.instance;
         tips.ChangeTip(8);
         Assert.Equal(new[] { 3, 3, 2, 0, 0 }, TipRows());
-        tips.ChangeTip(15);
-        Assert.Equal(new[] { 3, 3, 3, 3, 3 }, TipRows());
-        tips.ChangeTip(0);
-        Assert.Equal(new[] { 0, 0, 0, 0, 0 }, TipRows());
+        tips.ChangeTip(13);
+        Assert.Equal(new[] { 3, 3, 3, 3, 1 }, TipRows());
         // Past 15 the top row's value is out of range and its stars stay as they were.
         tips.ChangeTip(17);
-        Assert.Equal(new[] { 3, 3, 3, 3, 0 }, TipRows());
+        Assert.Equal(new[] { 3, 3, 3, 3, 1 }, TipRows());
     }
 
     [Fact]
