@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
+using System.Globalization;
 
 /// <summary>
 /// Holds the split picture's triangles as children from index 2 on; the player drags to rotate the
@@ -302,7 +303,7 @@ public class RotationCenter : MonoBehaviour {
         {
             int amount = int.Parse(worldArray[i]["amount"].ToString());
             string[] tempcolors = worldArray[i]["color"].ToString().Split(',');
-            Color tempColor = new Color(float.Parse(tempcolors[0]), float.Parse(tempcolors[1]), float.Parse(tempcolors[2]));
+            Color tempColor = new Color(float.Parse(tempcolors[0], CultureInfo.InvariantCulture), float.Parse(tempcolors[1], CultureInfo.InvariantCulture), float.Parse(tempcolors[2], CultureInfo.InvariantCulture));
 
             // Polygons with more than 3 corners are cut into random triangles over corner indices
             // 1..amount; ones with fewer than 3 are skipped.
@@ -324,7 +325,7 @@ public class RotationCenter : MonoBehaviour {
                     {
                         int nPos = listBorders[j][k];
                         string[] temppoint = worldArray[i]["borders"][nPos.ToString()].ToString().Split(',');
-                        Vector2 newpoint = new Vector2(float.Parse(temppoint[0]), float.Parse(temppoint[1]));
+                        Vector2 newpoint = new Vector2(float.Parse(temppoint[0], CultureInfo.InvariantCulture), float.Parse(temppoint[1], CultureInfo.InvariantCulture));
                         tempPoints[k] = newpoint;
                     }
                     CreateTriangle(tempPoints[0], tempPoints[1], tempPoints[2], tempColor, i);
@@ -337,7 +338,7 @@ public class RotationCenter : MonoBehaviour {
                 for (int j = 1; j <= 3; j++)
                 {
                     string[] temppoint = worldArray[i]["borders"][j.ToString()].ToString().Split(',');
-                    Vector2 newpoint = new Vector2(float.Parse(temppoint[0]), float.Parse(temppoint[1]));
+                    Vector2 newpoint = new Vector2(float.Parse(temppoint[0], CultureInfo.InvariantCulture), float.Parse(temppoint[1], CultureInfo.InvariantCulture));
                     tempPoints[j - 1] = newpoint;
                 }
                 CreateTriangle(tempPoints[0], tempPoints[1], tempPoints[2], tempColor, i);

@@ -10,6 +10,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using System.IO;
 using LitJson;
+using System.Globalization;
 
 public class UIMgr : MonoBehaviour
 {
@@ -169,10 +170,10 @@ public class UIMgr : MonoBehaviour
         {
             Color co = colorDict[kv.Key];
             strList.Add(string.Format("    \"{0:D}\":{{",kv.Key));
-            strList.Add(string.Format("        \"a\": \"{0:.00},{1:.00}\",", kv.Value.GetPosition(0).x, kv.Value.GetPosition(0).y));
-            strList.Add(string.Format("        \"b\": \"{0:.00},{1:.00}\",", kv.Value.GetPosition(1).x, kv.Value.GetPosition(1).y));
-            strList.Add(string.Format("        \"c\": \"{0:.00},{1:.00}\",", kv.Value.GetPosition(2).x, kv.Value.GetPosition(2).y));
-            strList.Add(string.Format("        \"color\": \"{0:0.00},{1:0.00},{2:0.00},{3:0.00}\"",co.r, co.g, co.b,co.a));
+            strList.Add(string.Format(CultureInfo.InvariantCulture, "        \"a\": \"{0:.00},{1:.00}\",", kv.Value.GetPosition(0).x, kv.Value.GetPosition(0).y));
+            strList.Add(string.Format(CultureInfo.InvariantCulture, "        \"b\": \"{0:.00},{1:.00}\",", kv.Value.GetPosition(1).x, kv.Value.GetPosition(1).y));
+            strList.Add(string.Format(CultureInfo.InvariantCulture, "        \"c\": \"{0:.00},{1:.00}\",", kv.Value.GetPosition(2).x, kv.Value.GetPosition(2).y));
+            strList.Add(string.Format(CultureInfo.InvariantCulture, "        \"color\": \"{0:0.00},{1:0.00},{2:0.00},{3:0.00}\"",co.r, co.g, co.b,co.a));
             strList.Add("    },");
         }
         // Drops the last entry's closing line with its trailing comma, and the next line adds it
@@ -193,13 +194,13 @@ public class UIMgr : MonoBehaviour
         for (int i = 0; i < data.Count; i++)
         {
             string[] l = data[i]["a"].ToString().Split(',');
-            Vector2 pa = new Vector2(float.Parse(l[0]), float.Parse(l[1]));
+            Vector2 pa = new Vector2(float.Parse(l[0], CultureInfo.InvariantCulture), float.Parse(l[1], CultureInfo.InvariantCulture));
             l = data[i]["b"].ToString().Split(',');
-            Vector2 pb = new Vector2(float.Parse(l[0]), float.Parse(l[1]));
+            Vector2 pb = new Vector2(float.Parse(l[0], CultureInfo.InvariantCulture), float.Parse(l[1], CultureInfo.InvariantCulture));
             l = data[i]["c"].ToString().Split(',');
-            Vector2 pc = new Vector2(float.Parse(l[0]), float.Parse(l[1]));
+            Vector2 pc = new Vector2(float.Parse(l[0], CultureInfo.InvariantCulture), float.Parse(l[1], CultureInfo.InvariantCulture));
             l = data[i]["color"].ToString().Split(',');
-            Color co = new Color(float.Parse(l[0]), float.Parse(l[1]), float.Parse(l[2]));
+            Color co = new Color(float.Parse(l[0], CultureInfo.InvariantCulture), float.Parse(l[1], CultureInfo.InvariantCulture), float.Parse(l[2], CultureInfo.InvariantCulture));
             CreateTriangle(pa, pb, pc, co);
         }
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -31,6 +32,8 @@ public class PlayTests : World
     [Fact]
     public void OpeningAFreeLevelFadesToItsTrianglesWithTheNewbieTipAndTheDemoTilt()
     {
+        // A device whose numbers take a decimal comma still reads the data's dots.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         StartGame();
         Run("tap Tile#1");
         float darkest = 0;
@@ -42,6 +45,7 @@ public class PlayTests : World
         // Level 1's polygons have 5, 3 and 3 corners: 3 + 1 + 1 triangles.
         Assert.Equal(5, Triangles);
         Assert.Equal(new[] { "obj_0", "obj_0", "obj_0", "obj_1", "obj_2" }, Enumerable.Range(2, 5).Select(i => Center.transform.GetChild(i).name));
+        Assert.Equal(new Color(0.48f, 0.32f, 0.60f), Center.transform.GetChild(5).GetComponent<MeshRenderer>().material.color);
         Assert.True(Active("Newbie"));
         Assert.True(Quaternion.Angle(Quaternion.Euler(10, 10, 0), Center.transform.rotation) < 0.01f);
         Assert.True(Logged("poly_game_open, , 1, )"));

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using LitJson;
@@ -10,6 +11,8 @@ public class ToolTests : World
     [Fact]
     public void TracingAddsNumberedTrianglesColouredFromThePictureAndRewritesTheFile()
     {
+        // A decimal-comma device reads the start set and writes the file with dots all the same.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         // A picture of three areas: red top left, blue top right, green below (rows run bottom up).
         var picture = new Texture2D(100, 100);
         picture.SetPixels(0, 0, 100, 100, Enumerable.Range(0, 10000).Select(i =>
@@ -24,6 +27,7 @@ public class ToolTests : World
             ToolScene.Build(pic);
             Engine.Frames(60);
             Assert.Equal(4, Host.Find("Root3D").transform.childCount);
+            Assert.Equal(new Color(0.99f, 0.67f, 0.45f), Host.Find("Root3D").transform.GetChild(0).GetComponent<MeshRenderer>().material.color);
             Run("tap Image 340 1200", "tap Image 440 1200", "tap Image 340 1100");
             Assert.Equal("0", Get<Text>("Label").text);
             Assert.Equal("id:0", Host.Find("Item(Clone)").GetComponent<GameObjContainer>().GetGameObj(0).GetComponent<Text>().text);

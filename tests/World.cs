@@ -2,6 +2,7 @@
 // objects, and the scripts' static state as at a new start. The engine world is one per process,
 // so the tests run one at a time.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -16,6 +17,7 @@ public abstract class World : IDisposable
     protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
     protected readonly StringWriter output = new StringWriter();
     protected readonly Host host;
+    readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
     protected World()
     {
@@ -51,6 +53,7 @@ public abstract class World : IDisposable
 
     public void Dispose()
     {
+        CultureInfo.CurrentCulture = culture;
         if (Directory.Exists(dataDir)) Directory.Delete(dataDir, true);
     }
 
