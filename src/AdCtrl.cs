@@ -42,7 +42,7 @@ public class AdCtrl : AdsControllerInGame
 
     /// <summary>
     /// Checks this component's own bNoAds and bVip fields, unlike IsDynamicAdValid, which asks
-    /// SettingCtrl and VIPMgr.
+    /// SettingCtrl and VIPMgr, and whether an interstitial has loaded.
     /// </summary>
     public override bool IsStaticAdValid()
     {
@@ -64,7 +64,7 @@ public class AdCtrl : AdsControllerInGame
 
     public override bool IsDynamicAdValid()
     {
-        if (SettingCtrl.IsNoAds() || VIPMgr.IsHasVIP())
+        if (SettingCtrl.IsNoAds() || VIPMgr.IsHasVIP() || !AdsManager.instance.isInterstitialValid(AdsHelper.ADMOB_INTERSTITIAL_ID))
         {
             return false;
         }

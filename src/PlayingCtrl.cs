@@ -198,6 +198,7 @@ public class PlayingCtrl : MonoBehaviour {
             tex2d.Apply();
 
             byte[] byt = tex2d.EncodeToPNG();
+            Destroy(tex2d);
             if (byt != null && byt.Length > 0)
             {
                 System.IO.File.WriteAllBytes(path, byt);

@@ -177,10 +177,13 @@ public class UIMgr : MonoBehaviour
             strList.Add("    },");
         }
         // Drops the last entry's closing line with its trailing comma, and the next line adds it
-        // back without one.
-        strList.RemoveAt(strList.Count - 1);
+        // back without one; with no entries the object is left empty.
+        if (lineDict.Count > 0)
+        {
+            strList.RemoveAt(strList.Count - 1);
 
-        strList.Add("    }");
+            strList.Add("    }");
+        }
         strList.Add("}");
         string str = string.Join("\n", strList.ToArray());
         return str;
