@@ -15,7 +15,7 @@ public class ABTestManager : MonoBehaviour
     private Dictionary<string, object> Defaults;
     private Action<bool> OnFetchFinishAction;
 
-    private const string KeyLastFectchTime = "CompanySDK.LastFectchTime";
+    private const string KeyLastFetchTime = "CompanySDK.LastFectchTime";
     private const string KeyLocalDataPre = "GameGG0RemoteConfig.LocalData.";
 
     static ABTestManager()
@@ -32,7 +32,7 @@ public class ABTestManager : MonoBehaviour
         this.Sids = sids;
         this.Defaults = defaults;
         StartCoroutine(FetchDelay());
-        StartCoroutine(FectchLoop());
+        StartCoroutine(FetchLoop());
     }
 
     private IEnumerator FetchDelay() 
@@ -43,12 +43,12 @@ public class ABTestManager : MonoBehaviour
 
     public void Fetch()
     {
-        Debug.Log("ABTestManager Fectch");
+        Debug.Log("ABTestManager Fetch");
         int[] DynamicSceneIds = Sids.ToArray();
-        ABTest.Fectch(gameObject.name, "OnFetchFinish", DynamicSceneIds, BuySDK.GetUserType(), BuySDK.GetChannel());
+        ABTest.Fetch(gameObject.name, "OnFetchFinish", DynamicSceneIds, BuySDK.GetUserType(), BuySDK.GetChannel());
 
-        int lastFectchTime = (int)(Timestamp.getTimestamp()/1000);
-        PlayerPrefs.SetInt(KeyLastFectchTime, lastFectchTime);
+        int lastFetchTime = (int)(Timestamp.getTimestamp()/1000);
+        PlayerPrefs.SetInt(KeyLastFetchTime, lastFetchTime);
     }
 
     public void OnFetchFinish(string status)
@@ -94,13 +94,13 @@ public class ABTestManager : MonoBehaviour
         return PlayerPrefs.GetString(KeyLocalDataPre+key, Defaults[key].ToString());
     }
 
-    private IEnumerator FectchLoop() 
+    private IEnumerator FetchLoop() 
     {
         yield return new WaitForSeconds(5f);
         while (true) 
         {
             int nowTime = (int)(Timestamp.getTimestamp()/1000);
-            int fetchTime = PlayerPrefs.GetInt(KeyLastFectchTime, 0);
+            int fetchTime = PlayerPrefs.GetInt(KeyLastFetchTime, 0);
 
             if(nowTime - fetchTime > 8 * 3600) 
             {

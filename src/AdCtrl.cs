@@ -85,10 +85,10 @@ public class AdCtrl : AdsControllerInGame
     {
         if (SettingCtrl.IsNoAds() || VIPMgr.IsHasVIP())
         {
-            AdsManager.instance.setBannerVisiable(false);
+            AdsManager.instance.setBannerVisible(false);
             return;
         }
-        AdsManager.instance.setBannerVisiable(bShow);
+        AdsManager.instance.setBannerVisible(bShow);
     }
 
     public void OnFinish()

@@ -209,7 +209,7 @@ public class CompanySDKInterfaces:MonoBehaviour
         /// The receiver's GameObject and method names go to Java as plain strings, so renaming
         /// either breaks delivery of the result without a compile error.
         /// </summary>
-        public static void Fectch(string callbackGameObjectName, string callbackMethodName, int[] sids)
+        public static void Fetch(string callbackGameObjectName, string callbackMethodName, int[] sids)
         {
             AndroidJavaClass jc = new AndroidJavaClass(className);
             jc.CallStatic("fectch", callbackGameObjectName, callbackMethodName, sids);
@@ -218,7 +218,7 @@ public class CompanySDKInterfaces:MonoBehaviour
         /// <summary>
         /// The Java overload is chosen at runtime from the count and types of the arguments passed.
         /// </summary>
-        public static void Fectch(string callbackGameObjectName, string callbackMethodName, int[] sids, int userType, string channel)
+        public static void Fetch(string callbackGameObjectName, string callbackMethodName, int[] sids, int userType, string channel)
         {
             AndroidJavaClass jc = new AndroidJavaClass(className);
             jc.CallStatic("fectch", callbackGameObjectName, callbackMethodName, sids, userType, channel);
@@ -295,7 +295,7 @@ public class CompanySDKInterfaces:MonoBehaviour
             jc.CallStatic("SetDebugMode");
         }
 
-        public static void AFStaitistic(string name, string value, string eventType)
+        public static void AFStatistic(string name, string value, string eventType)
         {
             AndroidJavaClass jc = new AndroidJavaClass(className);
             jc.CallStatic("afStaitistic", name, value, eventType);

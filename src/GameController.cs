@@ -463,8 +463,8 @@ public class GameController : MonoBehaviour {
 		{
 			if (gridBtnDict.ContainsKey(i))
 			{
-				gridBtnDict[i].DestoryImage();
-				gridBtnDict[i + 1].DestoryImage();
+				gridBtnDict[i].DestroyImage();
+				gridBtnDict[i + 1].DestroyImage();
 			}
 		}
 		gridBtnDict.Clear();
@@ -682,14 +682,14 @@ public class GameController : MonoBehaviour {
         {
             if (gridBtnDict.ContainsKey(i))
             {
-                gridBtnDict[i].DestoryImage();
+                gridBtnDict[i].DestroyImage();
             }
         }
         for (int i = actPos + 10; i < MAXLEVEL; i++)
         {
             if (gridBtnDict.ContainsKey(i))
             {
-                gridBtnDict[i].DestoryImage();
+                gridBtnDict[i].DestroyImage();
             }
         }
 

@@ -49,7 +49,7 @@ public class GridButton : MonoBehaviour
         adBtn.gameObject.SetActive(false);
     }
 
-    public void DestoryImage()
+    public void DestroyImage()
     {
         image.sprite = null;
     }

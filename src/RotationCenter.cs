@@ -45,7 +45,7 @@ public class RotationCenter : MonoBehaviour {
     float lineBUp;      // the border of two, up, down lines
     float lineBDown;
     Coroutine lightEffect;
-    int angelDistance;
+    int angleDistance;
 
     //---------------------------------------------
     void Start () {
@@ -175,7 +175,7 @@ public class RotationCenter : MonoBehaviour {
     /// Maps the Z angle to 0..180 when bLeftSide, or 180..360 otherwise, e.g. 300 becomes 60 on the
     /// left side and 300 on the right.
     /// </summary>
-    public float GetRototaionZ()
+    public float GetRotationZ()
     {
         float fz = instance.transform.localEulerAngles.z;
         if (bLeftSide)
@@ -231,11 +231,11 @@ public class RotationCenter : MonoBehaviour {
         {
             transform.localEulerAngles = new Vector3(Random.Range(-360f, 360f), Random.Range(-360f, 360f), Random.Range(-360f, 360f)); 
         }
-        angelDistance = 150;
+        angleDistance = 150;
         if (PlayerInfo.GetFinishAmount() == 0)
         {
             PlayingCtrl.instance.OpenNewBieTip();
-            angelDistance = 0;
+            angleDistance = 0;
             transform.localEulerAngles = Vector3.zero;
         }
 
@@ -248,7 +248,7 @@ public class RotationCenter : MonoBehaviour {
         if (PlayerInfo.GetFinishAmount() == 0)
         {
             PlayingCtrl.instance.OpenNewBieTip();
-            angelDistance = 150;
+            angleDistance = 150;
             transform.localEulerAngles = Vector3.zero;
             yield return new WaitForSeconds(1);
             float moveCount = 0;
@@ -485,7 +485,7 @@ public class RotationCenter : MonoBehaviour {
                 for (int i = 0; i < listSep.Count; i++)
                 {
                     int[] randomBorder = listSep[i];
-                    randomBorder = GetRandomBoder(randomBorder);
+                    randomBorder = GetRandomBorder(randomBorder);
                     if (randomBorder.Length <= 3)
                     {
                         listBorders.Add(randomBorder);
@@ -531,7 +531,7 @@ public class RotationCenter : MonoBehaviour {
     /// Rotates the array in place by three reversals, moving element rNum+1 to the front; the same
     /// array is returned.
     /// </summary>
-    int[] GetRandomBoder(int[] a)
+    int[] GetRandomBorder(int[] a)
     {
         int rNum = Random.Range(0, a.Length);
         Reverse(a, 0, rNum);
@@ -608,21 +608,21 @@ public class RotationCenter : MonoBehaviour {
 
     void UpdateTips()
     {
-        // Z is dropped so only the X/Y misalignment counts; angelDistance runs 0..150, reaching
+        // Z is dropped so only the X/Y misalignment counts; angleDistance runs 0..150, reaching
         // 150 at alignment.
         Quaternion n1 = Quaternion.Euler(transform.localEulerAngles.x, transform.localEulerAngles.y, 0);
-        float angel = Quaternion.Angle(Quaternion.identity, n1);
-        angel = Mathf.Max(0, angel);
-        angel = Mathf.Min(150, angel);
-        angelDistance = (int) (150 - angel);
+        float angle = Quaternion.Angle(Quaternion.identity, n1);
+        angle = Mathf.Max(0, angle);
+        angle = Mathf.Min(150, angle);
+        angleDistance = (int) (150 - angle);
     }
 
     public int GetAngleDistance()
     {
-        return angelDistance;
+        return angleDistance;
     }
 
-    public bool IsStartRotaion()
+    public bool IsStartRotation()
     {
         return started;
     }

@@ -70,8 +70,8 @@ public class SettingCtrl : MonoBehaviour {
         bBgmState = PlayerPrefs.GetInt("bgm", 1) == 1;
         bNoAdState = PlayerPrefs.GetInt("noads", 0) == 1;
         SwitchSoundSpr();
-        SwtichBgmSpr();
-        SwtichNoAdsSpr();
+        SwitchBgmSpr();
+        SwitchNoAdsSpr();
     }
 
     public static bool IsSoundOn()
@@ -119,7 +119,7 @@ public class SettingCtrl : MonoBehaviour {
     public void ChangeBgmState()
     {
         bBgmState = !bBgmState;
-        SwtichBgmSpr();
+        SwitchBgmSpr();
         if (bBgmState)
         {
             PlayerPrefs.SetInt("bgm", 1);
@@ -131,7 +131,7 @@ public class SettingCtrl : MonoBehaviour {
         PlayerPrefs.Save();
     }
 
-    void SwtichBgmSpr()
+    void SwitchBgmSpr()
     {
         if (bBgmState)
         {
@@ -150,7 +150,7 @@ public class SettingCtrl : MonoBehaviour {
         SoundCtrl.instance.bgmAudio.volume = volume;
     }
 
-    void SwtichNoAdsSpr()
+    void SwitchNoAdsSpr()
     {
         // Once ads are removed the button is disabled so the purchase cannot be started again.
         if (bNoAdState)//Not ads
@@ -166,7 +166,7 @@ public class SettingCtrl : MonoBehaviour {
         }
     }
 
-    public void SwtichVipSpr()
+    public void SwitchVipSpr()
     {
         if (VIPMgr.IsHasVIP())
         {
@@ -207,7 +207,7 @@ public class SettingCtrl : MonoBehaviour {
         PlayerPrefs.Save();
         bNoAdState = true;
         AdCtrl.instance.ShowBannerAd(false);
-        SwtichNoAdsSpr();
+        SwitchNoAdsSpr();
     }
 
     void OnBuyNoAdFaild()

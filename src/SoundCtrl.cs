@@ -27,7 +27,7 @@ public class SoundCtrl : MonoBehaviour {
         otherAudio.Play();
     }
 
-    public void PlayFinishSmoth()
+    public void PlayFinishSmooth()
     {
         otherAudio.clip = soundList[1];
         otherAudio.Play();

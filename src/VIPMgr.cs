@@ -106,7 +106,7 @@ public class VIPMgr : MonoBehaviour
         {
             GameController.instance.UpdateVIP();
         }
-        SettingCtrl.instance.SwtichVipSpr();
+        SettingCtrl.instance.SwitchVipSpr();
 
     }
 

@@ -32,7 +32,7 @@ public class triangle_mesh : MonoBehaviour {
         // The rotation centre's z angle is added after aligning with the camera, so the triangle
         // spins with it around the view axis.
         transform.localEulerAngles = new Vector3(x, y, z + RotationCenter.instance.transform.localEulerAngles.z);
-        if (RotationCenter.instance.IsStartRotaion() && GameInit.IsShowColorTip())
+        if (RotationCenter.instance.IsStartRotation() && GameInit.IsShowColorTip())
         {
             UpdateColor(RotationCenter.instance.GetAngleDistance());
         }

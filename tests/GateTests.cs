@@ -27,7 +27,7 @@ class PayingStore : IStoreController
 public class GateTests : World
 {
     static GridButton TileOf(int level) => Get<GridButton>("Tile#" + level);
-    static bool BannerShown => Engine.Log.Last(l => l.StartsWith("AdsManager setBannerVisiable")).EndsWith("True");
+    static bool BannerShown => Engine.Log.Last(l => l.StartsWith("AdsManager setBannerVisible")).EndsWith("True");
 
     [Fact]
     public void AnAdGatedTilePlaysTheVideoThenOpensAndLosesItsBadgeForGood()

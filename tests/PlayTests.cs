@@ -16,7 +16,7 @@ public class PlayTests : World
     void Open(int level)
     {
         Run("tap Tile#" + level);
-        for (int i = 0; i < 600 && !Center.IsStartRotaion(); i++) Engine.Frame();
+        for (int i = 0; i < 600 && !Center.IsStartRotation(); i++) Engine.Frame();
     }
 
     /// <summary>Brings the puzzle home while the button is held, then lets the result play.</summary>
@@ -176,7 +176,7 @@ public class PlayTests : World
         Assert.True(Logged("[GameAnalytics] progression Complete 1"));
         Assert.True(Logged("poly_game_time"));
         Assert.True(Logged("[Ads] showing InterstitialAd"));
-        Assert.True(Logged("AdsManager setBannerVisiable True"));
+        Assert.True(Logged("AdsManager setBannerVisible True"));
         Assert.Equal(0, PlayingCtrl.GetWinID());
         // The 4th finish opens the rating panel a second after the menu is back.
         Assert.True(Active("RatingPanel"));

@@ -49,7 +49,7 @@ public class ServiceTests : World
         Assert.True(GameInit.IsShowColorTip());
         Restart();
         Run("wait 10");
-        Assert.False(Logged("ABTestManager Fectch"));
+        Assert.False(Logged("ABTestManager Fetch"));
         Assert.True(GameInit.IsShowColorTip());
     }
 
@@ -77,10 +77,10 @@ public class ServiceTests : World
         Run("wait 3");
         PlayerPrefs.SetInt("CompanySDK.LastFectchTime", Now - 8 * 3600 + 30);
         Run("wait 2");
-        Assert.Equal(1, Count("ABTestManager Fectch"));
+        Assert.Equal(1, Count("ABTestManager Fetch"));
         PlayerPrefs.SetInt("CompanySDK.LastFectchTime", Now - 8 * 3600 - 1);
         Run("wait 60");
-        Assert.Equal(2, Count("ABTestManager Fectch"));
+        Assert.Equal(2, Count("ABTestManager Fetch"));
         Assert.True(PlayerPrefs.GetInt("CompanySDK.LastFectchTime") >= Now - 1);
     }
 

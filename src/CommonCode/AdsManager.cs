@@ -106,7 +106,7 @@ namespace CommonCode
             {
                 InterstitialAd ad = this.getNewInterstitialAd(adid);
                 interstitials.Add(adid, ad);
-                ad.LoadAd(getInterstitialAdAdRequest(adid));
+                ad.LoadAd(getInterstitialAdRequest(adid));
             }
         }
 
@@ -140,7 +140,7 @@ namespace CommonCode
                     interstitials.Remove(adid);
                 }
                 interstitials.Add(adid, newInterstitial);
-                newInterstitial.LoadAd(getInterstitialAdAdRequest(adid));
+                newInterstitial.LoadAd(getInterstitialAdRequest(adid));
 
                 onAdsFinish();
             };
@@ -162,10 +162,10 @@ namespace CommonCode
                 interstitials.Remove(adid);
             }
             interstitials.Add(adid, newInterstitial);
-            newInterstitial.LoadAd(getInterstitialAdAdRequest(adid));
+            newInterstitial.LoadAd(getInterstitialAdRequest(adid));
         }
 
-        private AdRequest getInterstitialAdAdRequest(string adid)
+        private AdRequest getInterstitialAdRequest(string adid)
         {
             Statistics.Upload105Statistics(IDForProtocol105, "ad_requst", adid, "2", string.Empty, "512", string.Empty);
             AdRequest adRequest = new AdRequest.Builder().Build();
@@ -287,14 +287,14 @@ namespace CommonCode
         }
 
         //设置banner是否可见
-        public void setBannerVisiable(bool visiable)
+        public void setBannerVisible(bool visible)
         {
-            Debug.Log("AdsManager setBannerVisiable " + visiable);
+            Debug.Log("AdsManager setBannerVisible " + visible);
             if (bannerView == null)
             {
                 return;
             }
-            if (visiable)
+            if (visible)
             {
                 bannerView.Show();
                 Statistics.Upload105Statistics(IDForProtocol105, "f000", bannerID, "1", string.Empty, "512", string.Empty);
