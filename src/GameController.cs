@@ -1,6 +1,6 @@
 /*
  * Builds and drives the level gallery. InitJsonData reads the Level and Chapter tables into a
- * level-to-chapter map. AddListeners then lays the grid out as rows of two levels, with a chapter
+ * level-to-chapter map. AddAllItems then lays the grid out as rows of two levels, with a chapter
  * title line before each chapter's first row, and scroll events keep a sticky chapter header
  * current and load images only for rows near the view. SetGame and SetGrid switch between menu and
  * puzzle through one fade coroutine that swaps canvas groups while the screen is covered.
@@ -123,7 +123,7 @@ public class GameController : MonoBehaviour {
 		
 		canvases = new CanvasGroup[] { MENU, GAME };
 		
-		// Table data must exist before AddListeners below, which reads lvData and lv2Chapter.
+		// Table data must exist before AddAllItems below, which reads lvData and lv2Chapter.
 		InitJsonData();
 		InitOther();
 
@@ -138,7 +138,7 @@ public class GameController : MonoBehaviour {
 
 		InitGrid();
 		AdCtrl.instance.OnGameBegin();
-		AddListeners();
+		AddAllItems();
 		iAutoScroll = 2;
 	}
 
@@ -328,7 +328,7 @@ public class GameController : MonoBehaviour {
 		dbObj.transform.SetParent(gridContainer.transform);
 		dbObj.transform.localScale = Vector3.one;
 		dbObj.transform.localPosition = Vector3.zero;
-		// Appended last so rows and titles keep the order AddListeners creates them in.
+		// Appended last so rows and titles keep the order AddAllItems creates them in.
 		dbObj.transform.SetAsLastSibling();
 
 		GridButton gridBtn = dbObj.GetComponent<GameObjContainer>().GetGameObj(0).GetComponent<GridButton>();
@@ -399,7 +399,7 @@ public class GameController : MonoBehaviour {
 	/// <summary>
 	/// This method is used for init all levels, this method should be called once
 	/// </summary>
-	void AddListeners()
+	void AddAllItems()
 	{
 		// Walks levels in pairs and adds a title when a level's chapter exceeds the last one
 		// titled, before that level's row; with levels 19 and 20 in chapter 1 and 21 in chapter 2
@@ -514,7 +514,7 @@ public class GameController : MonoBehaviour {
 		
 	}
 
-	public void LockChapter(int chapter)
+	public void UnlockChapter(int chapter)
 	{
 		// Refreshes the button of every level mapped to the chapter.
 		foreach(KeyValuePair<int, int> item in lv2Chapter)

@@ -69,8 +69,8 @@ public class PlayingCtrl : MonoBehaviour {
     {
         // True when the level was already completed; the count, chapters and win id change only on
         // a first completion.
-        bool isFitst = PlayerInfo.IsLevelFinished(GameController.activeImage);
-        if (!isFitst)
+        bool isFinished = PlayerInfo.IsLevelFinished(GameController.activeImage);
+        if (!isFinished)
         {
             PlayerInfo.AddFinishAmount();
             RatingPanel.AddCompleteCount();
@@ -84,7 +84,7 @@ public class PlayingCtrl : MonoBehaviour {
                 int needFinishNum = int.Parse(data.Value["amount"].ToString());
                 if (needFinishNum == finishAmount)
                 {
-                    GameController.instance.LockChapter(data.Key);
+                    GameController.instance.UnlockChapter(data.Key);
                 }
             }
             // Saving the level comes after the chapter check, since IsLevelFinished would already

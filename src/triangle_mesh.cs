@@ -129,7 +129,7 @@ public class triangle_mesh : MonoBehaviour {
             {
                 bEffect = true;
                 bClose = false;
-                DoEffect2();
+                OpenEffect();
             }
             bFirstShow = false;
         }
@@ -137,11 +137,11 @@ public class triangle_mesh : MonoBehaviour {
         {
             bEffect = true;
             bClose = false;
-            DoEffect2();
+            OpenEffect();
         }
     }
 
-    void DoEffect2()
+    void OpenEffect()
     {
         GetComponent<MeshRenderer>().material.color = co*2/3 +  0.33333334f*Color.white ;
         effectTime = 0.1f;
