@@ -23,14 +23,14 @@ public class AdCtrl : AdsControllerInGame
     
     private void Start()
     {
-         // The static flag lets only the first started instance initialise. Later instances return
-         // before setting instance or calling DontDestroyOnLoad.
-         if (m_isInited)
-    {
-      return;
-    }
+        // The static flag lets only the first started instance initialise. Later instances return
+        // before setting instance or calling DontDestroyOnLoad.
+        if (m_isInited)
+        {
+            return;
+        }
 
-    instance = this;
+        instance = this;
         m_isInited = true;
         Debug.Log("ad start");
         DontDestroyOnLoad(gameObject);
@@ -77,8 +77,7 @@ public class AdCtrl : AdsControllerInGame
         {
             return;
         }
-        Action action = OnFinish;
-        AdsManager.instance.interstitialAds(AdsHelper.ADMOB_INTERSTITIAL_ID, action);
+        AdsManager.instance.interstitialAds(AdsHelper.ADMOB_INTERSTITIAL_ID, OnFinish);
     }
 
     public void ShowBannerAd(bool bShow = true)

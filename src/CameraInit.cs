@@ -7,7 +7,6 @@ using UnityEngine;
 public class CameraInit : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
-        int height = Screen.height;
         float f = (605f/3630f);
         GetComponent<Camera>().rect = new Rect(0,f,1,1);
         float scale = 0.2f * (1/(1-f));

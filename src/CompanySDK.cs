@@ -38,7 +38,7 @@ public class CompanySDK : MonoBehaviour
     /// </summary>
     bool IsNewUser = true;
     /// <summary>
-    /// Sent unchanged with every 19 report; the shown code never assigns it.
+    /// Sent unchanged with every 19 report; nothing assigns it.
     /// </summary>
     string Channel = "200";
 

@@ -179,10 +179,8 @@ public class PlayingCtrl : MonoBehaviour {
         CompanySDKInterfaces.Statistics.Upload103Statistics("poly_level_photo", string.Empty, string.Empty, level.ToString());
         Sprite main = Resources.Load<Sprite>("Img/" + string.Format("{0:000}", level));
 
-        string path = string.Empty;
-        string save_path = string.Empty;
-        path = Application.persistentDataPath + "/" + "FinishPNG/" + string.Format("{0:000}", level) + ".png";
-        save_path = Application.persistentDataPath + "/" + "FinishPNG/";
+        string path = Application.persistentDataPath + "/" + "FinishPNG/" + string.Format("{0:000}", level) + ".png";
+        string save_path = Application.persistentDataPath + "/" + "FinishPNG/";
         if (!System.IO.Directory.Exists(save_path))
         {
             System.IO.Directory.CreateDirectory(save_path);

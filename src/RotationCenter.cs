@@ -309,8 +309,7 @@ public class RotationCenter : MonoBehaviour {
             // 1..amount; ones with fewer than 3 are skipped.
             if (amount > 3)
             {
-                int[] segIndex = new int[1];
-                System.Array.Resize(ref segIndex, amount);
+                int[] segIndex = new int[amount];
                 for (int j = 1; j <= amount; j++)
                 {
                     segIndex[j-1] = j;
@@ -495,10 +494,8 @@ public class RotationCenter : MonoBehaviour {
                         // Cut index is 2..Length-2, so each half keeps at least 3 corners and the
                         // split always makes progress.
                         int rIndex = GetRandomIndex(randomBorder);
-                        int[] b1 = new int[1];
-                        int[] b2 = new int[1];
-                        System.Array.Resize(ref b1, rIndex + 1);
-                        System.Array.Resize(ref b2, randomBorder.Length - rIndex + 1);
+                        int[] b1 = new int[rIndex + 1];
+                        int[] b2 = new int[randomBorder.Length - rIndex + 1];
                         for (int j = 0; j <= rIndex; j++)
                         {
                             b1[j] = randomBorder[j];

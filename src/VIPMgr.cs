@@ -37,7 +37,6 @@ public class VIPMgr : MonoBehaviour
     public void Init(string publicKey)
     {
         GlobalConfig.CAN_SUBS = true;
-        GlobalConfig.CAN_SUBS = true;
         SubsManager.instance.Init(publicKey);
         SubsManager.instance.QueryAllSubsPurchases(OnQueryAllSubsPurchasesSuccess);
     }
@@ -115,7 +114,7 @@ public class VIPMgr : MonoBehaviour
     }
 
     /// <summary>
-    /// Ticks divided by 10,000,000 gives whole seconds. The page is allowed when more than 240
+    /// Ticks divided by TicksPerSecond gives whole seconds. The page is allowed when more than 240
     /// seconds have passed since the last showing and fewer than two showings have happened. Shown
     /// at second 1000, it is next allowed after second 1240. Only the count goes to PlayerPrefs;
     /// lastShowTime starts at 0 each run.
@@ -132,13 +131,13 @@ public class VIPMgr : MonoBehaviour
             return false;
         }
 
-        long nowtime = System.DateTime.Now.Ticks / 10000000;
+        long nowtime = System.DateTime.Now.Ticks / System.TimeSpan.TicksPerSecond;
 
         if (nowtime - lastShowTime > 4 * 60 && iShowTime < 2)
         {
             iShowTime++;
             PlayerPrefs.SetInt("showvipview",iShowTime);
-            lastShowTime = System.DateTime.Now.Ticks / 10000000;
+            lastShowTime = System.DateTime.Now.Ticks / System.TimeSpan.TicksPerSecond;
             PlayerPrefs.Save();
             return true;
         }

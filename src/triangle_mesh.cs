@@ -71,8 +71,7 @@ public class triangle_mesh : MonoBehaviour {
     /// </summary>
     public void OnDraw(Vector3 a, Vector3 b, Vector3 c, Color co)
     {
-        MeshFilter meshFilter = new MeshFilter();
-        meshFilter = GetComponent<MeshFilter>();
+        MeshFilter meshFilter = GetComponent<MeshFilter>();
         Mesh mesh = new Mesh();
         Vector3[] vertices = new Vector3[] { a, b, c };
         this.co = co;
