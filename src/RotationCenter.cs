@@ -404,16 +404,16 @@ public class RotationCenter : MonoBehaviour {
         
         float baseZ = -400;
         float baseMax = 300;
-        float baseMin = 100;
+        float cornerSpread = 100;
         float zS = Random.Range(baseZ, baseMax);
         float ratio;
-        float zA = zS + Random.Range(0, baseMin);
+        float zA = zS + Random.Range(0, cornerSpread);
         ratio = CalcRatio(zA);
         a = ratio * a + Vector3.forward * zA;
-        float zB = zS + Random.Range(0, baseMin);
+        float zB = zS + Random.Range(0, cornerSpread);
         ratio = CalcRatio(zB);
         b = ratio * b + Vector3.forward * zB;
-        float zC = zS + Random.Range(0, baseMin);
+        float zC = zS + Random.Range(0, cornerSpread);
         ratio = CalcRatio(zC);
         c = ratio * c + Vector3.forward * zC;
         vo3[0] = a;
@@ -428,14 +428,14 @@ public class RotationCenter : MonoBehaviour {
 
         float baseZ = -400;
         float baseMax = 300;
-        float baseMin = 100;
+        float cornerSpread = 100;
         float zS = Random.Range(baseZ, baseMax);
         float ratio = 1;
-        float zA = zS + Random.Range(0, baseMin);
+        float zA = zS + Random.Range(0, cornerSpread);
         a = ratio * a + Vector3.forward * zA;
-        float zB = zS + Random.Range(0, baseMin);
+        float zB = zS + Random.Range(0, cornerSpread);
         b = ratio * b + Vector3.forward * zB;
-        float zC = zS + Random.Range(0, baseMin);
+        float zC = zS + Random.Range(0, cornerSpread);
         c = ratio * c + Vector3.forward * zC;
         vo3[0] = a;
         vo3[1] = b;
